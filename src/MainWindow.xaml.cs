@@ -350,7 +350,7 @@ namespace MiriLor
                 if (m_sensor != null && 
                     !m_stopProgram)
                 {
-                    m_sensor.startTimer(TimerType.DataRecieving);
+                    m_sensor.startTimer(TimerType.MainReadingRecieving);
                 }
             }
             if (tabControlMain.SelectedValue == tabItemProfile)
@@ -445,7 +445,7 @@ namespace MiriLor
                                             {
                                                 if (tabControlMain.SelectedValue == tabItemDistance)
                                                 {
-                                                    m_sensor.startTimer(TimerType.DataRecieving);
+                                                    m_sensor.startTimer(TimerType.MainReadingRecieving);
                                                 }
                                                 else if (tabControlMain.SelectedValue == tabItemProfile)
                                                 {

@@ -94,16 +94,14 @@ namespace MiriLor.Sensor
                     {
                         if (OnMeasuredDataRecieve != null)
                         {
-                            // get_Data already raises OnMeasuredDataRecieve itself, so each timer
-                            // tick raises the event twice.
-                            OnMeasuredDataRecieve(get_Data());
+                            get_Data();
                         }
                     }
                     else if (m_activeTimerType == TimerType.ProfileXRecieving)
                     {
                         if (OnProfileRecieve != null)
                         {
-                            OnProfileRecieve(get_CCDProfile());
+                            get_CCDProfile();
                         }
                     }
                 }
@@ -307,9 +305,19 @@ namespace MiriLor.Sensor
         {
             string middle = _value.ToString("X");
 
-            // Values with 5 to 7 hex digits get no padding, so the field becomes shorter than 8
-            // digits.
-            if (middle.Length == 4)
+            if (middle.Length == 7)
+            {
+                middle = "0" + middle;
+            }
+            else if (middle.Length == 6)
+            {
+                middle = "00" + middle;
+            }
+            else if (middle.Length == 5)
+            {
+                middle = "000" + middle;
+            }
+            else if (middle.Length == 4)
             {
                 middle = "0000" + middle;
             }

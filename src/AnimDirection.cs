@@ -1,0 +1,11 @@
+namespace MiriLor
+{
+    /// <summary>
+    /// Direction in which a page slides out.
+    /// </summary>
+    public enum AnimDirection
+    {
+        Left,
+        Right
+    }
+}
