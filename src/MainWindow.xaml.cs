@@ -118,6 +118,7 @@ namespace MiriLor
             m_gestureDone = false;
             m_measuredValueClicked = false;
             m_graphProfileClicked = false;
+            m_stylusDownClicked = false;
         }
 
         private void resetMinMax()
@@ -164,22 +165,22 @@ namespace MiriLor
         }
 
         /// <summary>
-        /// Called by the sensor for each distance sample. The history queue is changed on the
-        /// calling thread, while drawing and min/max tracking run on the UI thread.
+        /// Called by the sensor for each distance sample. The history queue, drawing and min/max
+        /// tracking are all handled on the UI thread, so the queue is never drawn while it changes.
         /// </summary>
         private void m_sensor_OnMeasuredDataRecieve(SensorDataFormat _sensorData)
         {
-            // Enqueue comes before the size check, so after this block the queue holds at most
-            // VALUES_HISTORY_SIZE - 1 samples, e.g. 599 for 600.
-            m_measuredValues.Enqueue(_sensorData.MeasuredValue);
-            if (m_measuredValues.Count == VALUES_HISTORY_SIZE)
-            {
-                m_measuredValues.Dequeue();
-            }
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                                                                     () =>
                                                                     {
-
+                                                                        // Enqueue comes before the size check, so after this
+                                                                        // block the queue holds at most VALUES_HISTORY_SIZE - 1
+                                                                        // samples, e.g. 599 for 600.
+                                                                        m_measuredValues.Enqueue(_sensorData.MeasuredValue);
+                                                                        if (m_measuredValues.Count == VALUES_HISTORY_SIZE)
+                                                                        {
+                                                                            m_measuredValues.Dequeue();
+                                                                        }
                                                                         m_actualData = _sensorData;
                                                                         graphHistory.drawValues(m_measuredValues);
                                                                         // Min/max are only updated here, on the UI thread,
@@ -374,9 +375,9 @@ namespace MiriLor
         }
 
         /// <summary>
-        /// Subscribes to sensor events, connects and reads the threshold. Any exception is
-        /// swallowed and m_connected stays false, which is how the caller learns the connect
-        /// failed.
+        /// Subscribes to sensor events, connects and reads the threshold. On any exception the port
+        /// is closed, the header handlers are detached again and m_connected stays false, which is
+        /// how the caller learns the connect failed.
         /// </summary>
         public void connectionDefaults()
         {
@@ -396,7 +397,8 @@ namespace MiriLor
             }
             catch (Exception)
             {
-               
+                m_sensor.Disconnect();
+                disconnectionDefaults();
             }
         }
 
@@ -415,7 +417,8 @@ namespace MiriLor
 
         /// <summary>
         /// Stops polling, then requests exactly one sample and one profile so the held screen shows
-        /// fresh values drawn in the paused colour. It does nothing when no sensor exists yet.
+        /// fresh values drawn in the paused colour. It does nothing when no sensor exists yet, and
+        /// a sensor that does not answer leaves the last values held.
         /// </summary>
         private void freeze()
         {
@@ -428,8 +431,14 @@ namespace MiriLor
             // The display timer keeps ticking while frozen so the paused colour is applied to the
             // value label.
             this.m_measuredValue_display.Start(); 
-            m_sensor.get_Data();
-            m_sensor.get_CCDProfile();
+            try
+            {
+                m_sensor.get_Data();
+                m_sensor.get_CCDProfile();
+            }
+            catch (Exception)
+            {
+            }
         }
 
         /// <summary>

@@ -148,14 +148,15 @@ namespace MiriLor.Classes
                         }
                     }
                 }
-
-                // When an exception is thrown, this line is skipped and the reader stays open.
-                m_reader.Close();
             }
             catch (Exception)
             {
             }
-            
+            finally
+            {
+                m_reader.Close();
+            }
+
         }
 
         /// <summary>

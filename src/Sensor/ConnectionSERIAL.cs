@@ -52,9 +52,9 @@ namespace MiriLor.Sensor
         {
             try
             {
-                m_serialPort = new SerialPort(m_comPort);
-                m_serialPort.Open();
-                m_serialPort.Close();
+                SerialPort testPort = new SerialPort(m_comPort);
+                testPort.Open();
+                testPort.Close();
                 return true;
             }
             catch (Exception)
@@ -111,9 +111,15 @@ namespace MiriLor.Sensor
                     m_serialPort.Write(_command);
                 }
 
-                //Wait for the rigth answer size
+                //Wait for the rigth answer size, at most TIMEOUT seconds
+                DateTime limit = DateTime.Now.AddSeconds(TIMEOUT);
                 while (m_serialPort.BytesToRead < _respondSize)
                 {
+                    if (DateTime.Now > limit)
+                    {
+                        OnTimeoutError(EventArgs.Empty);
+                        throw new SensorTimeoutException(_respondSize + " bytes expected, " + m_serialPort.BytesToRead + " received");
+                    }
                     Thread.Sleep(5);
                 }
 

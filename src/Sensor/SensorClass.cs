@@ -174,7 +174,7 @@ namespace MiriLor.Sensor
                 busyStatus = false;
 
                 //return output
-                OnMeasuredDataRecieve(output);
+                OnMeasuredDataRecieve?.Invoke(output);
                 return output;
             }
             catch (Exception e)
@@ -197,7 +197,7 @@ namespace MiriLor.Sensor
                 busyStatus = false;
 
                 //return output
-                OnProfileRecieve(output);
+                OnProfileRecieve?.Invoke(output);
                 return output;
             }
             catch (Exception e)

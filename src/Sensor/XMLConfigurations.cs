@@ -70,6 +70,10 @@ namespace MiriLor.Sensor
             catch (Exception)
             {
             }
+            finally
+            {
+                m_reader.Close();
+            }
         }
     }
 }

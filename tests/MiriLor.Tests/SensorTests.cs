@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using MiriLor.Sensor;
 using Xunit;
 
@@ -93,6 +94,34 @@ namespace MiriLor.Tests
                 Assert.Equal(800, profile.Centroid);
                 Assert.Equal(1, profile.Status);
                 Assert.Equal(54321, profile.Distance);
+            }
+        }
+
+        [Fact]
+        public void DirectReadsWithNoSubscriberReturnTheirValues()
+        {
+            using (SensorStandIn device = standIn("4242"))
+            {
+                SensorClass sensor = new SensorClass(new ConnectionData(ConnectionType.Type_SERIAL, device.ProgramPort, 115200));
+                Assert.True(sensor.Connect());
+
+                Assert.Equal(4242, SensorStandIn.Bounded(() => sensor.get_Data()).MeasuredValue);
+                Assert.Equal(800, SensorStandIn.Bounded(() => sensor.get_CCDProfile()).Centroid);
+            }
+        }
+
+        [Fact]
+        public void AShortReplyTimesOutInsteadOfHanging()
+        {
+            using (SensorStandIn device = standIn("4242"))
+            {
+                ConnectionSERIAL connection = new ConnectionSERIAL(new ConnectionData(ConnectionType.Type_SERIAL, device.ProgramPort, 115200));
+                Assert.True(connection.Connect());
+
+                // The distance reply is 15 bytes; asking for 16 must fail rather than wait forever.
+                Task<byte[]> reply = Task.Run(() => connection.ExecuteCommand(CommandProtocol.Get_Data, 16));
+                Assert.Throws<AggregateException>(() => reply.Wait(SensorStandIn.WAIT));
+                connection.Disconnect();
             }
         }
 
