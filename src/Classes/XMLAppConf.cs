@@ -156,7 +156,6 @@ namespace MiriLor.Classes
             {
                 m_reader.Close();
             }
-
         }
 
         /// <summary>
