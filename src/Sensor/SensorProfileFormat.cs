@@ -57,8 +57,8 @@ namespace MiriLor.Sensor
             /// </summary>
             public SensorProfileFormat(byte[] _inputData)
             {
-                    m_profileData = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Take(_inputData, 1604));
-                    byte[] TAIL = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Take(System.Linq.Enumerable.Skip(_inputData, 1604), 12));
+                    m_profileData = _inputData.Take(1604).ToArray();
+                    byte[] TAIL = _inputData.Skip(1604).Take(12).ToArray();
 
                     // The fields are big-endian: for example, bytes 0x01 and 0x2C give 300.
                     m_expo = TAIL[0] * 256 + TAIL[1];
