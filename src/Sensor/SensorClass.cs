@@ -151,9 +151,7 @@ namespace MiriLor.Sensor
 
         public bool Connect()
         {
-            bool result = m_con.Connect();
-
-            return result;
+            return m_con.Connect();
         }
 
         public bool Disconnect()
