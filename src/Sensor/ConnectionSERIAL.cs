@@ -1,7 +1,6 @@
 using System;
 using System.IO.Ports;
 using System.Threading;
-using System.Globalization;
 
 namespace MiriLor.Sensor
 {
@@ -133,7 +132,7 @@ namespace MiriLor.Sensor
             }
             catch (Exception e)
             {
-                throw new Exception("Error executing command: " + Convert.ToString(_command, CultureInfo.InvariantCulture) + " " + e.Message);
+                throw new Exception("Error executing command: " + _command + " " + e.Message);
             }
             
             
