@@ -324,10 +324,10 @@ namespace MiriLor
             gridTabItem2.BeginAnimation(FrameworkElement.MarginProperty, null);
             gridTabItem3.BeginAnimation(FrameworkElement.MarginProperty, null);
 
-            Thickness thickness1 = new Thickness(0, 0, 0, 0);
-            gridTabItem1.Margin = thickness1;
-            gridTabItem2.Margin = thickness1;
-            gridTabItem3.Margin = thickness1;
+            Thickness thickness = new Thickness(0, 0, 0, 0);
+            gridTabItem1.Margin = thickness;
+            gridTabItem2.Margin = thickness;
+            gridTabItem3.Margin = thickness;
             gridTabItem1.Opacity = 1;
             gridTabItem2.Opacity = 1;
             gridTabItem3.Opacity = 1;
